@@ -1,0 +1,21 @@
+using UnityEngine;
+using System.Collections;
+using utils;
+using System.IO;
+
+class OtherGame {
+    public Sprite Icon;
+    public string Url;
+
+    public IEnumerator LoadPictureEnumerator(string url) {
+        url = Utils.RemoveAll(url, '\\');
+        Utils.Log(url);
+        var www = new WWW(url);
+        yield return www;
+
+        Texture2D t = www.texture;
+        if (t != null) {
+            Icon = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+        }
+    }
+}
