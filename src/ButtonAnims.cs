@@ -10,6 +10,16 @@ class ButtonAnims : Button {
 	CanvasGroup _group;
 	bool _isDown;
 
+	[System.Serializable]
+	public class ClickAction {
+		public string Action;
+	}
+
+	/// <summary>
+	/// What a click asks of the screen, set by the scene.
+	/// </summary>
+	public ClickAction Click = new ClickAction();
+
 	protected override void Awake() {
 		base.Awake();
 		_anims = GetComponentInChildren<Animation>();
@@ -83,7 +93,7 @@ class ButtonAnims : Button {
 	/// Returns seconds until the effect ends: clip length plus delay, e.g. a 0.3 s clip after 0.2 s
 	/// gives 0.5. Without a playable clip, fades the CanvasGroup over 0.5 s instead, or returns 0.
 	/// </summary>
-	public float PlayAnim(string clip, float delay, bool hide) {
+	public float PlayAnim(string clip, float delay, bool hide = false) {
 		if (_anims != null && _anims.enabled && _anims.GetClip(clip) != null) {
 			if (delay > 0) {
 				if (hide) {

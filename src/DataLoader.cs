@@ -23,6 +23,7 @@ class DataLoader : ExtMonoBeh {
         
         Instance = this;
         DontDestroyOnLoad(this.gameObject);
+        Application.logMessageReceived += HandleException;
 
         _server = new Server();
         _server.SetManager(this);

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GoogleMobileAds.Api;
 using utils;
-using tween;
 
 using Random = UnityEngine.Random;
 using System;
@@ -236,8 +235,7 @@ class GameWnd : GuiScreen
                     if (_figures[j].Model == fg)
                     {
                         fg = null;
-                        // Wraps by the number of levels, not by the size of this level's list.
-                        model = (model + 1) % DataStorage.Figures.Count;
+                        model = (model + 1) % DataStorage.Figures[lvl].Count;
                         break;
                     }
             }
@@ -269,8 +267,8 @@ class GameWnd : GuiScreen
 
     void Update()
     {
-        // The repaint timer only runs while the buy panel is open and the game-over panel is not.
-        if (!_gameOver.activeSelf && _buyRot.activeSelf)
+        // The repaint timer only runs during play, while neither panel is open.
+        if (!_gameOver.activeSelf && !_buyRot.activeSelf)
         {
             _repaintTimer -= Time.deltaTime;
             if (_repaintTimer < 0)
@@ -346,7 +344,7 @@ class GameWnd : GuiScreen
         _btnVad2.gameObject.SetActive(RewardBasedVideoAd.Instance.IsLoaded() && _isVadLoaded && !DataStorage.Player.OffAdv);
     }
 
-    protected override void OnBtnClick(string btn, ClickAction action)
+    protected override void OnBtnClick(string btn, ButtonAnims.ClickAction action)
     {
         if (btn == "btn_adv")
         {

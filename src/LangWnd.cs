@@ -30,7 +30,7 @@ class LangWnd : GuiScreen
             _pool[i].Setup(DataStorage.OtherGames[i]);
     }
 
-    protected override void OnBtnClick(string btn, ClickAction action)
+    protected override void OnBtnClick(string btn, ButtonAnims.ClickAction action)
     {
         switch (btn)
         {
@@ -56,7 +56,9 @@ class LangWnd : GuiScreen
                 Lang.Instance.SetLang(SystemLanguage.Italian);
                 break;
         }
-        // The base handler runs for every button, the language buttons included.
+        // The pick is saved at once; the base handler runs for every button, the language buttons included.
+        DataStorage.Player.Lang = Lang.Instance.CurLang;
+        Saver.DoSave();
         base.OnBtnClick(btn, action);
     }
 }
