@@ -94,7 +94,7 @@ internal static class Program
 
     public static FigureItem[] Figures()
     {
-        return Screen.GetComponent<GameWnd>() == null ? new FigureItem[0]
+        return Screen == null || Screen.GetComponent<GameWnd>() == null ? new FigureItem[0]
             : Screen.GetComponentsInChildren<FigureItem>().Where(f => f.transform.parent.name == "figures").ToArray();
     }
 
