@@ -20,8 +20,7 @@ internal class GuiScreen : ExtMonoBeh {
     }
 
     protected virtual void OnStart() {
-        foreach (ButtonAnims btn in GetComponentsInChildren<ButtonAnims>(true)) {
-            ButtonAnims button = btn;
+        foreach (ButtonAnims button in GetComponentsInChildren<ButtonAnims>(true)) {
             button.onClick.AddListener(() => OnBtnClick(button.name, button.Click));
         }
     }

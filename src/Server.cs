@@ -22,7 +22,7 @@ namespace utils {
             yield return www;
 
             if (!string.IsNullOrEmpty(www.error)) {
-                Debug.Log("request failed: " + url + " " + www.error);
+                Utils.Log("request failed: " + url + " " + www.error);
                 yield break;
             }
             if (callback != null) {

@@ -29,9 +29,7 @@ internal class TimersManager : ExtMonoBeh {
 
     private void Update() {
         foreach (IHaveUpdate timer in _timers.ToArray()) {
-            if (_timers.Contains(timer)) {
-                timer.DoUpdate(Time.deltaTime);
-            }
+            timer.DoUpdate(Time.deltaTime);
         }
         _timers.RemoveAll(timer => timer.IsDone);
     }

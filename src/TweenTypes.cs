@@ -50,7 +50,7 @@ class TweenFade : Tween {
 
     public override void DoUpdate(float dt) {
         base.DoUpdate(dt);
-        float alpha = Mathf.Lerp(_from, _to, IsDone ? 1 : 1 - Timer / Duration);
+        float alpha = Mathf.Lerp(_from, _to, 1 - Timer / Duration);
         if (_group != null) {
             _group.alpha = alpha;
         } else {
@@ -79,6 +79,6 @@ class TweenColor : Tween {
 
     public override void DoUpdate(float dt) {
         base.DoUpdate(dt);
-        _graphic.color = Color.Lerp(_from, _to, IsDone ? 1 : 1 - Timer / Duration);
+        _graphic.color = Color.Lerp(_from, _to, 1 - Timer / Duration);
     }
 }

@@ -25,7 +25,7 @@ public class JobTests
     [Fact]
     public void StartAnimatesTheDotsLoadsTheDataAndOpensTheMenu()
     {
-        Play.Start(until: null);
+        Play.Start(toMenu: false);
         var dots = Program.Find<GridLayoutGroup>("progress").GetComponentsInChildren<Image>();
         Play.Run("wait 0.02");
         var before = dots.Select(d => d.color.a).ToArray();

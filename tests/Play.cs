@@ -24,7 +24,7 @@ internal static class Play
     public static string SaveFile { get { return File.ReadAllText(Path.Combine(DataPath, "save.json")); } }
 
     /// <summary>Starts the game anew; with keepSave the last run's save folder stays, as after a restart.</summary>
-    public static string Start(bool keepSave = false, string until = "menu")
+    public static string Start(bool keepSave = false, bool toMenu = true)
     {
         Engine.Reset();
         ((IList)typeof(TimersManager).GetField("_timers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
@@ -42,7 +42,7 @@ internal static class Play
             if (_started) SceneManager.LoadScene("loading");
             else Program.Start();
             _started = true;
-            Program.Wait(until == null ? 0 : 2);
+            Program.Wait(toMenu ? 2 : 0);
         });
     }
 
@@ -73,11 +73,6 @@ internal static class Play
     public static string Show() { return Run("show"); }
 
     public static GameWnd Game { get { return (GameWnd)ScreenManager.CurManager.CurScreen; } }
-
-    public static GameObject Node(string name)
-    {
-        return ScreenManager.CurManager.CurScreen.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
-    }
 
     /// <summary>Starts a game with these shapes offered ("#./##": rows split by /) and these board cells filled.</summary>
     public static void NewGame(string[] shapes, Func<int, int, bool> filled)
