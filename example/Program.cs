@@ -106,13 +106,20 @@ internal static class Program
     /// <summary>Presses on offered figure i, moves it so that its first cell lies on board cell (x, y), releases.</summary>
     public static void Drag(int i, int x, int y)
     {
-        var figure = Figures()[i];
+        var figures = Figures();
+        if (i < 0 || i >= figures.Length || x < 0 || x > 9 || y < 0 || y > 9)
+        {
+            Console.WriteLine("no figure " + i + " or cell " + x + " " + y);
+            return;
+        }
+        var figure = figures[i];
         Input.mousePosition = figure.transform.position;
         Input.SetMouseButton(true);
         figure.GetComponent<Selectable>().OnPointerDown(new PointerEventData());
         Engine.Frame(FrameTime);
         var drag = Find<FigureItem>("drag");
-        Input.mousePosition = Board()[x + y * 10].ScreenPos() - (drag.GetAnchorPos() - (Vector2)Input.mousePosition);
+        if (drag == null) Console.WriteLine("figure " + i + " is not dragged");
+        else Input.mousePosition = Board()[x + y * 10].ScreenPos() - (drag.GetAnchorPos() - (Vector2)Input.mousePosition);
         Engine.Frame(FrameTime);
         Input.SetMouseButton(false);
         figure.GetComponent<Selectable>().OnPointerUp(new PointerEventData());

@@ -81,6 +81,9 @@ public class JobTests
         Assert.Equal(new[] { 44, 54, 55 }, Enumerable.Range(0, 100).Where(c => Board()[c] == '#'));
         Assert.Contains("text txt_val_score: 12", Play.Show());
         Assert.Contains("figure 0: -", Play.Show());
+        var log = Play.Run("drag 0 4 4", "drag 0 10 0");
+        Assert.Contains("figure 0 is not dragged", log);
+        Assert.Contains("no figure 0 or cell 10 0", log);
         var show = Play.Run("drag 2 8 0", "wait 1", "show");
         Assert.Contains("figure 2: ###", show);
         Assert.Contains("text txt_val_score: 12", show);
@@ -88,10 +91,20 @@ public class JobTests
     }
 
     [Fact]
+    public void ClearedLineIsEmptyWhenTheGameOverCheckRuns()
+    {
+        Play.NewGame(new[] { "#", "##########" }, (x, y) => y == 9 ? x > 0 : y == 0 ? x > 0 && x < 9 : x != y);
+        Program.Figures()[2].Hide();
+        var show = Play.Run("drag 0 0 9", "wait 2", "show");
+        Assert.DoesNotContain("node game_over", show);
+        Assert.DoesNotContain("node buy", show);
+    }
+
+    [Fact]
     public void FullRowAndColumnClearFromTheMiddleOutward()
     {
         Play.NewGame(new[] { "#" }, (x, y) => (y == 9 && x > 0) || (x == 0 && y < 9));
-        Play.Run("drag 0 0 9", "wait 0.7");
+        Play.Run("drag 0 0 9", "wait 0.5");
         Assert.Equal("#..#..", Board().Substring(93, 4) + Board()[40] + Board()[50]);
         Assert.NotNull(Program.Find<ParticleSystem>("fx_h(Clone)"));
         Assert.NotNull(Program.Find<ParticleSystem>("fx_v(Clone)"));
