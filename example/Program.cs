@@ -16,6 +16,9 @@ internal static class Program
 {
     public const float FrameTime = 1f / 60;
 
+    /// <summary>The scores server's stand-in that the game's web requests reach.</summary>
+    public static ScoresServer Scores { get; private set; }
+
     public static void Main()
     {
         Start();
@@ -26,9 +29,9 @@ internal static class Program
     /// <summary>Starts the scores server's stand-in, routes web requests to it and loads the first scene.</summary>
     public static void Start()
     {
-        var server = new ScoresServer();
+        Scores = new ScoresServer();
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("http_proxy")))
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + server.Port);
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Scores.Port);
         Scenes.Register();
         SceneManager.LoadScene("loading");
     }

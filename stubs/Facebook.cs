@@ -1,6 +1,6 @@
 // Stand-in for the Facebook SDK (Facebook.Unity), not the SDK: sign-in and the two graph queries
 // the game makes, answered from facebook.json. A login signs in as the user FB_USER names, by
-// default the first one in the file.
+// default the first one in the file, and is kept in the save folder until a logout.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,11 +47,14 @@ namespace Facebook.Unity
 
         private static AccessToken _token;
 
+        private static string TokenFile { get { return Path.Combine(Application.persistentDataPath, "facebook_user"); } }
+
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return _token != null; } }
 
         public static void Init(InitDelegate onInitComplete)
         {
+            _token = File.Exists(TokenFile) ? new AccessToken { UserId = File.ReadAllText(TokenFile) } : null;
             IsInitialized = true;
             onInitComplete();
         }
@@ -62,6 +65,8 @@ namespace Facebook.Unity
         {
             var id = Environment.GetEnvironmentVariable("FB_USER");
             _token = new AccessToken { UserId = string.IsNullOrEmpty(id) ? (string)Users[0]["id"] : id };
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(TokenFile, _token.UserId);
             Debug.Log("facebook: logged in as " + _token.UserId);
             callback(new Result { AccessToken = _token, RawResult = "{}" });
         }
@@ -69,6 +74,7 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             _token = null;
+            File.Delete(TokenFile);
             Debug.Log("facebook: logged out");
         }
 

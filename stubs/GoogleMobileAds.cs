@@ -23,13 +23,10 @@ namespace GoogleMobileAds.Api
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message;
     }
 
     public class Reward : EventArgs
     {
-        public string Type;
-        public double Amount;
     }
 
     public class BannerView
@@ -70,7 +67,6 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
@@ -85,8 +81,7 @@ namespace GoogleMobileAds.Api
             if (!_loaded) return;
             _loaded = false;
             Debug.Log("ad: rewarded video shown");
-            OnAdRewarded?.Invoke(this, new Reward { Type = "rotations", Amount = 10 });
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
+            OnAdRewarded?.Invoke(this, new Reward());
         }
     }
 }

@@ -16,14 +16,21 @@ namespace ScoresStandIn
     public class ScoresServer
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly JsonNode _data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "scores.json")));
+        private JsonNode _data;
 
         public int Port { get { return ((IPEndPoint)_listener.LocalEndpoint).Port; } }
 
         public ScoresServer()
         {
+            Reset();
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Back to scores.json, forgetting the scores saved since.</summary>
+        public void Reset()
+        {
+            _data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "scores.json")));
         }
 
         private void Serve()

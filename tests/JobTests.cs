@@ -57,6 +57,22 @@ public class JobTests
     }
 
     [Fact]
+    public void LoginIsKeptAfterARestart()
+    {
+        Play.Start();
+        Environment.SetEnvironmentVariable("FB_USER", "1005");
+        Play.Run("click btn_facebook", "wait 1");
+        Environment.SetEnvironmentVariable("FB_USER", null);
+        DataStorage.Player.BestScores = 300;
+        Saver.DoSave();
+        Play.Start(keepSave: true);
+        var menu = Play.Show();
+        Assert.Contains("text txt_name: Boris\ntext txt_rating: 900\ntext txt_num: 1", menu);
+        Assert.Contains("text txt_name: Eva\ntext txt_rating: 300\ntext txt_num: 3", menu);
+        Assert.DoesNotContain("button btn_facebook\n", menu);
+    }
+
+    [Fact]
     public void NewGameDealsThreeDifferentColouredFiguresWithStaggeredEntry()
     {
         Play.Start();

@@ -23,20 +23,27 @@ internal static class Play
 
     public static string SaveFile { get { return File.ReadAllText(Path.Combine(DataPath, "save.json")); } }
 
-    /// <summary>Starts the game anew; with keepSave the last run's save folder stays, as after a restart.</summary>
+    /// <summary>
+    /// Starts the game anew; with keepSave the last run's save folder and the scores server's scores
+    /// stay, as after a restart.
+    /// </summary>
     public static string Start(bool keepSave = false, bool toMenu = true)
     {
         Engine.Reset();
         ((IList)typeof(TimersManager).GetField("_timers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(RewardBasedVideoAd).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        if (FB.IsLoggedIn) FB.LogOut();
+        typeof(FB).GetField("_token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataStorage.Loaded = false;
         DataStorage.Figures.Clear();
         DataStorage.OtherGames.Clear();
         FacebookData.Users.Clear();
         Application.platform = RuntimePlatform.Android;
         UnityEngine.Random.InitState(7);
-        if (!keepSave) Application.persistentDataPath = Directory.CreateTempSubdirectory("bp").FullName;
+        if (!keepSave)
+        {
+            Application.persistentDataPath = Directory.CreateTempSubdirectory("bp").FullName;
+            Program.Scores?.Reset();
+        }
         return Run(() =>
         {
             if (_started) SceneManager.LoadScene("loading");
