@@ -36,7 +36,7 @@ public class JobTests
         Assert.Contains("screen: menu", Play.Show());
         Assert.Equal(new[] { 5, 4, 3 }, Enumerable.Range(0, 3).Select(l => DataStorage.Figures[l].Count));
         Assert.Equal(2, DataStorage.OtherGames.Count);
-        Assert.Equal("English", utils.Lang.Get("English"));
+        Assert.Contains("text txt_best_score: Best score", Play.Show());
     }
 
     [Fact]
@@ -76,6 +76,8 @@ public class JobTests
     public void NewGameDealsThreeDifferentColouredFiguresWithStaggeredEntry()
     {
         Play.Start();
+        Func<FigModel, string> outline = m => m.Width + string.Concat(m.Bits.Select(b => b ? '#' : '.'));
+        var shapes = DataStorage.Figures[0].Select(outline).ToArray();
         Play.Run("click btn_play", "wait 0.15");
         var figures = Program.Figures();
         var anims = figures.Select(f => f.GetComponentInChildren<Animation>(true).gameObject).ToArray();
@@ -86,6 +88,8 @@ public class JobTests
         Assert.Equal(3, figures.Select(f => f.Model).Distinct().Count());
         Assert.All(figures, f => Assert.Contains(f.Model, DataStorage.Figures[0]));
         Assert.All(figures, f => Assert.InRange(f.ColorIdx, 0, 4));
+        Assert.NotEqual(shapes, DataStorage.Figures[0].Select(outline));
+        Assert.True(figures.Select(f => f.ColorIdx).Distinct().Count() > 1);
     }
 
     [Fact]
@@ -267,6 +271,7 @@ public class JobTests
         Assert.Contains("open url: http://solmerex.example", Play.Run("click btn_site"));
         Assert.Contains("open url: mailto:contact@solmerex.example", Play.Run("click btn_mail"));
         Assert.Contains("sound stopped: sounds/music", Play.Run("click btn_music"));
+        Assert.Contains("\"music\":false", Play.SaveFile);
         Assert.Contains("sound: sounds/music", Play.Run("click btn_music"));
         Play.Run("click btn_sound");
         Assert.Contains("\"sound\":false", Play.SaveFile);
@@ -314,9 +319,11 @@ public class JobTests
         Assert.Equal(1f, fon.alpha);
         Assert.Matches("text txt_name: Anna\ntext txt_rating: 0\ntext txt_num: \\d", show);
         Assert.Contains("button btn_facebook_logout", show);
-        Assert.Contains("screen: menu", Play.Run("click btn_facebook_logout", "wait 1", "show"));
+        var menu = Play.Run("click btn_facebook_logout", "wait 1", "show");
+        Assert.Contains("screen: menu", menu);
         Assert.False(FB.IsLoggedIn);
-        Assert.DoesNotContain("btn_facebook_logout", Play.Run("click btn_store", "wait 1", "click btn_back", "wait 1", "show"));
+        Assert.Contains("button btn_facebook\n", menu);
+        Assert.DoesNotContain("txt_name", menu);
     }
 
     [Fact]

@@ -153,15 +153,18 @@ public class PartsTests
         DataStorage.Figures[2] = new List<FigModel> { Play.Shape("#####"), Play.Shape("###/###/###") };
         typeof(GameWnd).GetField("_scoresVal", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Play.Game, 2400);
         UnityEngine.Random.InitState(28);
+        var harder = false;
         var log = Play.Run(() =>
         {
             for (var round = 0; round < 100; round++)
             {
                 foreach (var figure in Program.Figures()) figure.Hide();
                 Engine.Frame(Program.FrameTime);
+                harder |= Program.Figures().Any(f => !DataStorage.Figures[0].Contains(f.Model));
             }
         });
         Assert.DoesNotContain("OutOfRange", log);
+        Assert.True(harder);
         Assert.Equal(3, Program.Figures().Select(f => f.Model).Distinct().Count());
     }
 }

@@ -34,6 +34,7 @@ internal static class Play
         typeof(RewardBasedVideoAd).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(FB).GetField("_token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataStorage.Loaded = false;
+        typeof(utils.Lang).GetField("_table", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(utils.Lang.Instance, null);
         DataStorage.Figures.Clear();
         DataStorage.OtherGames.Clear();
         FacebookData.Users.Clear();
