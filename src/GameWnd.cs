@@ -615,7 +615,7 @@ class GameWnd : GuiScreen
                 _pool[col + (5 + j) * 10].PlayHideAnim(xxa + j * 0.05f + 0.5f * i);
                 (new TweenWait(xxa + 0.5f + j * 0.17f + i * 0.27f, arg =>
                 {
-                    _scoresVal += 7 + fullCols.Count + fullCols.Count;
+                    _scoresVal += 7 + fullRows.Count + fullCols.Count;
                 })).DoAlive();
                 xxb = Mathf.Max(xxb, xxa + 0.1f + j * 0.06f + i * 0.6f);
             }
@@ -670,8 +670,8 @@ class GameWnd : GuiScreen
                 if (!_figures[i].IsEmpty || (_drag.Visible && _dragFigIdx == i))
                 {
                     _gameoverChecker.Setup(_figures[i].Model);
-                    // Tries the remaining three orientations; after a hit, the rotations still
-                    // owed bring the checker back to its starting orientation.
+                    // Tries the remaining three orientations; after a hit the rotations still owed,
+                    // after a miss a fourth one, turn the shared model back to where it was.
                     for (int j = 0; j < 3; ++j)
                     {
                         _gameoverChecker.Rotate();
@@ -683,6 +683,8 @@ class GameWnd : GuiScreen
                             break;
                         }
                     }
+                    if (!canPlace)
+                        _gameoverChecker.Rotate();
                 }
             _gameoverChecker.Visible = false;
         }

@@ -131,6 +131,9 @@ public class JobTests
         Play.Run("wait 3");
         Assert.Equal(new string('.', 100), Board());
         Assert.Contains("text txt_val_score: 94", Play.Show());
+        for (var y = 0; y < 9; y++) Program.Board()[y * 10].Vis = true;
+        Program.Figures()[0].Setup(Play.Shape("#"));
+        Assert.Contains("text txt_val_score: 138", Play.Run("drag 0 0 9", "wait 3", "show"));
     }
 
     [Fact]
@@ -152,6 +155,10 @@ public class JobTests
     [Fact]
     public void NoFitEndsTheGameAFitNeedingATurnAsksToBuyAndRetryStartsAgain()
     {
+        Play.NewGame(new[] { ".#/##/#.", "#", "###" }, (x, y) => x != y && !(x == 0 && y == 9));
+        var turned = Play.Run("drag 1 9 9", "wait 1", "click btn_rotation", "show");
+        Assert.Contains("figure 0: ##./.##", turned);
+        Assert.Contains("figure 2: #/#/#", turned);
         Play.NewGame(Columns, (x, y) => !(x == 0 && y < 3));
         DataStorage.Player.Rotations = 1;
         var show = Play.Run("click btn_rotation", "wait 1", "show");

@@ -139,6 +139,7 @@ public class PartsTests
         Saver.DoSave();
         DataStorage.Loaded = false;
         DataStorage.Player = null;
+        Play.ForgetLanguage();
         DataStorage.Load();
         Assert.True(DataStorage.Loaded);
         Assert.Equal(7, DataStorage.Player.BestScores);

@@ -34,7 +34,7 @@ internal static class Play
         typeof(RewardBasedVideoAd).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(FB).GetField("_token", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         DataStorage.Loaded = false;
-        typeof(utils.Lang).GetField("_table", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(utils.Lang.Instance, null);
+        ForgetLanguage();
         DataStorage.Figures.Clear();
         DataStorage.OtherGames.Clear();
         FacebookData.Users.Clear();
@@ -91,6 +91,14 @@ internal static class Play
         for (var i = 0; i < shapes.Length; i++) figures[i].Setup(Shape(shapes[i]));
         var board = Program.Board();
         for (var c = 0; c < 100; c++) board[c].Vis = filled(c % 10, c / 10);
+    }
+
+    /// <summary>
+    /// Drops Lang's loaded table, so texts show their keys until the "lang" file is loaded again.
+    /// </summary>
+    public static void ForgetLanguage()
+    {
+        typeof(utils.Lang).GetField("_table", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(utils.Lang.Instance, null);
     }
 
     public static FigModel Shape(string shape)
