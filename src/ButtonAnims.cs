@@ -32,7 +32,7 @@ class ButtonAnims : Button {
 	}
 
 	public override void OnPointerDown(PointerEventData eventData) {
-		base.OnPointerEnter(eventData);
+		base.OnPointerDown(eventData);
 		if (!interactable) return;
 		// Skipped while a clip runs, so repeated presses do not restart it.
 		if (_anims != null && _anims.enabled && !_anims.isPlaying) {

@@ -43,7 +43,7 @@ internal class CleanLineFx : ExtMonoBeh {
             // The effect is disabled first so that enabling it later starts the particles fresh.
             _horPool[i].SetActive(false);
             colorIdx++;
-            colorIdx = colorIdx % 10;
+            colorIdx = 2 + (colorIdx - 2) % 8;
             // Within each list, effects start 0.23 s apart. For example, with delay 0.5, the third
             // row starts at 0.5 + 0.1 + 0.46 = 1.06 s.
             new TweenWait(delay + 0.1f + i * 0.23f, delegate(GameObject arg) { arg.SetActive(true); }, _horPool[i]).DoAlive();
@@ -60,7 +60,7 @@ internal class CleanLineFx : ExtMonoBeh {
 
             _vertPool[i].SetActive(false);
             colorIdx++;
-            colorIdx = colorIdx % 10;
+            colorIdx = 2 + (colorIdx - 2) % 8;
             new TweenWait(delay + 0.1f + i * 0.23f, delegate(GameObject arg) { arg.SetActive(true); }, _vertPool[i]).DoAlive();
         }
     }

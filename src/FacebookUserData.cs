@@ -16,8 +16,8 @@ class FacebookUserData {
 
     public FacebookUserData(string vid, UnityAction<FacebookUserData> onComplete) {
         Vid = vid;
-        Update(onComplete);
         IsActive = false;
+        Update(onComplete);
     }
 
     public void Update(UnityAction<FacebookUserData> onComplete) {
@@ -37,12 +37,13 @@ class FacebookUserData {
     IEnumerator LoadPictureEnumerator(string url) {
         url = Utils.RemoveAll(url, '\\');
         Utils.Log(url);
-        var www = new WWW(url);
-        yield return www;
+        using (var www = new WWW(url)) {
+            yield return www;
 
-        Texture2D t = www.texture;
-        if (t != null) {
-            Avatar = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+            Texture2D t = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            if (t != null) {
+                Avatar = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+            }
         }
         if (_onComplete != null) {
             _onComplete(this);

@@ -9,12 +9,14 @@ internal class MenuPlayerItem : ExtMonoBeh {
     private Text _name;
     private Text _score;
     private Text _place;
+    private Sprite _noAvatar;
 
     private FacebookUserData _user;
     private int _idx = -1;
 
     private void Awake() {
         _avatar = GetChild<Image>("avatar");
+        _noAvatar = _avatar.sprite;
         _name = GetChild<Text>("txt_name");
         _score = GetChild<Text>("txt_rating");
         _place = GetChild<Text>("txt_num");
@@ -48,9 +50,7 @@ internal class MenuPlayerItem : ExtMonoBeh {
             if (_user.IsActive) {
                 _name.text = _user.Name;
                 _score.text = _user.Scores.ToString();
-                if (_user.Avatar != null) {
-                    _avatar.sprite = _user.Avatar;
-                }
+                _avatar.sprite = _user.Avatar != null ? _user.Avatar : _noAvatar;
             }  else {
                 _user.Update(null);
             }

@@ -10,12 +10,13 @@ class OtherGame {
     public IEnumerator LoadPictureEnumerator(string url) {
         url = Utils.RemoveAll(url, '\\');
         Utils.Log(url);
-        var www = new WWW(url);
-        yield return www;
+        using (var www = new WWW(url)) {
+            yield return www;
 
-        Texture2D t = www.texture;
-        if (t != null) {
-            Icon = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+            Texture2D t = string.IsNullOrEmpty(www.error) ? www.texture : null;
+            if (t != null) {
+                Icon = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
+            }
         }
     }
 }

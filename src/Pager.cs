@@ -38,15 +38,15 @@ class Pager : ExtMonoBeh {
 	}
 
 	public void Highlight(int idx) {
-		// Compared before clamping; OnChangeCurrent fires only when the index changes.
-		if (_highlight == idx) {
-			return;
-		}
 		if (idx > _spots.Count - 1) {
 			idx = _spots.Count - 1;
 		}
 		if (idx < 0) {
 			idx = 0;
+		}
+		// Compared after clamping; OnChangeCurrent fires only when the index changes.
+		if (_highlight == idx) {
+			return;
 		}
 		_highlight = idx;
 		for (var i = 0; i < _spots.Count; i++) {

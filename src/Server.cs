@@ -18,15 +18,16 @@ namespace utils {
         }
 
         private static IEnumerator Request(string url, UnityAction<JSONNode> callback) {
-            WWW www = new WWW(url);
-            yield return www;
+            using (WWW www = new WWW(url)) {
+                yield return www;
 
-            if (!string.IsNullOrEmpty(www.error)) {
-                Utils.Log("request failed: " + url + " " + www.error);
-                yield break;
-            }
-            if (callback != null) {
-                callback(JSON.Parse(www.text));
+                if (!string.IsNullOrEmpty(www.error)) {
+                    Utils.Log("request failed: " + url + " " + www.error);
+                    yield break;
+                }
+                if (callback != null) {
+                    callback(JSON.Parse(www.text));
+                }
             }
         }
     }

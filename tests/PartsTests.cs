@@ -90,6 +90,12 @@ public class PartsTests
         Play.Run("wait 0.05");
         Assert.Equal(1, pager.Current);
         Assert.Equal(new[] { 0.6f, 1f, 0.6f }, spots.Select(s => s.transform.localScale.x));
+        var changes = 0;
+        pager.OnChangeCurrent = () => changes++;
+        pager.Scroller.normalizedPosition = new Vector2(1f, 0);
+        Play.Run("wait 0.1");
+        Assert.Equal(2, pager.Current);
+        Assert.Equal(1, changes);
     }
 
     [Fact]
